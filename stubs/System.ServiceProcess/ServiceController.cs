@@ -49,7 +49,8 @@ namespace System.ServiceProcess
 			List<ServiceController> services = new List<ServiceController>();
 			foreach (string line in ReadLines())
 			{
-				if (NameOf(line) != null) services.Add(new ServiceController(NameOf(line)));
+				string name = NameOf(line);
+				if (name != null) services.Add(new ServiceController(name));
 			}
 			return services.ToArray();
 		}
