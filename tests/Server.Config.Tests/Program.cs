@@ -10,9 +10,12 @@ namespace Server.Config.Tests
 	static class Program
 	{
 		[STAThread]
-		static int Main()
+		static void Main()
 		{
-			return NUnit.ConsoleRunner.Runner.Main(new string[] { Assembly.GetExecutingAssembly().Location, "-nologo", "-domain:None", "-nothread", "-noresult", "-labels" });
+			int result = NUnit.ConsoleRunner.Runner.Main(new string[] { Assembly.GetExecutingAssembly().Location, "-nologo", "-domain:None", "-nothread", "-noresult", "-labels" });
+			// The runner's remoting listener thread can stay blocked in Accept after the run, and
+			// then a plain return would wait for it forever: exit without waiting.
+			Environment.Exit(result);
 		}
 	}
 }
