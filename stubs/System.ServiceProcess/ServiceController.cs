@@ -11,16 +11,20 @@ namespace System.ServiceProcess
 	public enum ServiceControllerStatus
 	{
 		Stopped = 1,
+		StartPending = 2,
+		StopPending = 3,
 		Running = 4
 	}
 
 	public class ServiceController
 	{
 		string serviceName;
+		ServiceControllerStatus status;
 
 		ServiceController(string serviceName)
 		{
 			this.serviceName = serviceName;
+			Refresh();
 		}
 
 		public string ServiceName
@@ -29,19 +33,27 @@ namespace System.ServiceProcess
 		}
 
 		/// <summary>
-		/// Read from the file at each call, so that a change made by another program shows.
+		/// The state as last read from the file: when the service was listed, at Refresh and while
+		/// WaitForStatus waits. A change made by another program shows only after one of those.
 		/// </summary>
 		public ServiceControllerStatus Status
 		{
-			get
+			get { return status; }
+		}
+
+		public void Refresh()
+		{
+			status = CurrentStatus();
+		}
+
+		ServiceControllerStatus CurrentStatus()
+		{
+			foreach (string line in ReadLines())
 			{
-				foreach (string line in ReadLines())
-				{
-					if (NameOf(line) == serviceName)
-						return (ServiceControllerStatus)Enum.Parse(typeof(ServiceControllerStatus), line.Substring(serviceName.Length + 1).Trim());
-				}
-				throw new InvalidOperationException("Служба " + serviceName + " не найдена.");
+				if (NameOf(line) == serviceName)
+					return (ServiceControllerStatus)Enum.Parse(typeof(ServiceControllerStatus), line.Substring(serviceName.Length + 1).Trim());
 			}
+			throw new InvalidOperationException("Служба " + serviceName + " не найдена.");
 		}
 
 		public static ServiceController[] GetServices()
@@ -57,14 +69,14 @@ namespace System.ServiceProcess
 
 		public void Start()
 		{
-			if (Status != ServiceControllerStatus.Stopped)
+			if (CurrentStatus() != ServiceControllerStatus.Stopped)
 				throw new InvalidOperationException("Служба " + serviceName + " не остановлена.");
 			SetStatus(ServiceControllerStatus.Running);
 		}
 
 		public void Stop()
 		{
-			if (Status != ServiceControllerStatus.Running)
+			if (CurrentStatus() != ServiceControllerStatus.Running)
 				throw new InvalidOperationException("Служба " + serviceName + " не запущена.");
 			SetStatus(ServiceControllerStatus.Stopped);
 		}
@@ -72,7 +84,7 @@ namespace System.ServiceProcess
 		public void WaitForStatus(ServiceControllerStatus desiredStatus, TimeSpan timeout)
 		{
 			DateTime deadline = DateTime.UtcNow + timeout;
-			while (Status != desiredStatus)
+			for (Refresh(); status != desiredStatus; Refresh())
 			{
 				if (DateTime.UtcNow >= deadline) throw new TimeoutException("Время ожидания службы " + serviceName + " истекло.");
 				Thread.Sleep(100);

@@ -113,6 +113,18 @@ namespace Server.Config.Tests
 		}
 
 		[Test]
+		public void StartButtonStartsServiceThatStoppedAfterTheWindowOpened()
+		{
+			// The window opens while the service is still stopping; by the click it has stopped.
+			InstallService("StopPending");
+			Open();
+			InstallService("Stopped");
+			((Button)form.Controls["startButton"]).PerformClick();
+			AssertState("Включен", false, true, true);
+			AssertInstalled("Running");
+		}
+
+		[Test]
 		public void RestartAndStopButtons()
 		{
 			InstallService("Running");

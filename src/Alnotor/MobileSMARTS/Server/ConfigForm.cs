@@ -409,6 +409,7 @@ namespace Alnotor.MobileSMARTS.Server
 
 				this.optlabel.Visible = false;
 
+				whService.Refresh();
 				if (whService.Status == ServiceControllerStatus.Running)
 				{
 					statusLabel.Text = "Включен";
@@ -485,6 +486,7 @@ namespace Alnotor.MobileSMARTS.Server
 				this.Enabled = false;
 				if (whService == null) return;
 			
+				whService.Refresh();
 				if (whService.Status == System.ServiceProcess.ServiceControllerStatus.Running)
 				{
 					try
@@ -516,6 +518,7 @@ namespace Alnotor.MobileSMARTS.Server
 
 				// Only a fully stopped service is started. A pending state just falls through to
 				// the refresh.
+				whService.Refresh();
 				if (whService.Status == System.ServiceProcess.ServiceControllerStatus.Stopped)
 				{
 					try
@@ -543,6 +546,7 @@ namespace Alnotor.MobileSMARTS.Server
 				this.Enabled = false;
 	
 				// If the stop fails, the error is shown and the start below is still attempted.
+				whService.Refresh();
 				if (whService.Status == System.ServiceProcess.ServiceControllerStatus.Running)
 				{
 					try
@@ -627,6 +631,7 @@ namespace Alnotor.MobileSMARTS.Server
 			ParamsForm form = new ParamsForm();
 			
 			System.Windows.Forms.DialogResult res = form.ShowDialog();
+			form.Dispose();
 			// Reloads the port whatever the dialog returned.
 			LoadConfig();
 			// Start disabled with stop enabled occurs only in FillStatus's Running branch, so it
