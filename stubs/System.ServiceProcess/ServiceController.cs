@@ -21,10 +21,10 @@ namespace System.ServiceProcess
 		string serviceName;
 		ServiceControllerStatus status;
 
-		ServiceController(string serviceName)
+		ServiceController(string serviceName, ServiceControllerStatus status)
 		{
 			this.serviceName = serviceName;
-			Refresh();
+			this.status = status;
 		}
 
 		public string ServiceName
@@ -50,8 +50,7 @@ namespace System.ServiceProcess
 		{
 			foreach (string line in ReadLines())
 			{
-				if (NameOf(line) == serviceName)
-					return (ServiceControllerStatus)Enum.Parse(typeof(ServiceControllerStatus), line.Substring(serviceName.Length + 1).Trim());
+				if (NameOf(line) == serviceName) return StatusOf(line);
 			}
 			throw new InvalidOperationException("Служба " + serviceName + " не найдена.");
 		}
@@ -62,7 +61,7 @@ namespace System.ServiceProcess
 			foreach (string line in ReadLines())
 			{
 				string name = NameOf(line);
-				if (name != null) services.Add(new ServiceController(name));
+				if (name != null) services.Add(new ServiceController(name, StatusOf(line)));
 			}
 			return services.ToArray();
 		}
@@ -108,6 +107,14 @@ namespace System.ServiceProcess
 		{
 			int separator = line.LastIndexOf('=');
 			return separator > 0 ? line.Substring(0, separator) : null;
+		}
+
+		/// <summary>
+		/// The part of a line after its last '='.
+		/// </summary>
+		static ServiceControllerStatus StatusOf(string line)
+		{
+			return (ServiceControllerStatus)Enum.Parse(typeof(ServiceControllerStatus), line.Substring(line.LastIndexOf('=') + 1).Trim());
 		}
 
 		void SetStatus(ServiceControllerStatus status)
