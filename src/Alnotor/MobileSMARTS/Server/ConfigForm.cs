@@ -151,7 +151,7 @@ namespace Alnotor.MobileSMARTS.Server
             this.linkServerInfo.TabIndex = 35;
             this.linkServerInfo.TabStop = true;
             this.linkServerInfo.Text = "http://localhost:9500/DataStorage.asmx";
-            this.linkServerInfo.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkLabel2_LinkClicked);
+            this.linkServerInfo.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.linkServerInfo_LinkClicked);
             // 
             // label5
             // 
@@ -601,7 +601,7 @@ namespace Alnotor.MobileSMARTS.Server
 			}		
 	     }
 
-		private void linkLabel2_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
+		private void linkServerInfo_LinkClicked(object sender, System.Windows.Forms.LinkLabelLinkClickedEventArgs e)
 		{
 			// Opens the base address, without the /DataStorage.asmx path.
 			OpenPage(CreateServerAdress(false));
